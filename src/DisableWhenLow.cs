@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class DisableWhenLow : MonoBehaviour {
+
+	void Awake () {
+		if(CommonScript.i.quality == QUALITY.LOW){
+			Destroy(gameObject);
+			return;
+		}
+	}
+}
