@@ -240,7 +240,7 @@ public class CommonScript : MonoBehaviour {
 
 	}
 
-	public float GetStatValue(CarSetup setup, CarData data, STAT stat, UPGRADE upgradeSelected, int target){
+	public float GetStatValue(CarSetup setup, CarData data, STAT stat, UPGRADE upgradeSelected = UPGRADE.ENGINE, int target = -1){
 		float result = 0;
 		if(stat==STAT.WEIGHT){
 			result = setup._mass;

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class AnimatedUI : MonoBehaviour {
+
+	public void Show () {
+		gameObject.SetActive(true);
+	}
+}
