@@ -511,7 +511,12 @@ public class Game : MonoBehaviour {
     }
 
     void WinRace() {
-
+        result.totalMoney = 100 * CommonScript.i.raceTier + 50 * perfectShifts + (perfectStart ? 100 : 0);
+        CommonScript.i.playerMoney += result.totalMoney;
+        if (CommonScript.i.raceType == RaceType.TIER) {
+            CommonScript.i.careerProgress++;
+        }
+        CommonScript.i.SaveGameData();
     }
 
     void FinishRace() {
@@ -874,6 +879,8 @@ public class Game : MonoBehaviour {
             rpmGreen.localEulerAngles = new Vector3(rpmGreen.localEulerAngles.x, rpmGreen.localEulerAngles.y, Mathf.SmoothStep(greenStartAngle, targetPerfectRPM - targetPerfectRange / 2f, shiftIndicatorAnim));
             rpmGreenRange.localEulerAngles = new Vector3(rpmGreenRange.localEulerAngles.x, rpmGreenRange.localEulerAngles.y, Mathf.SmoothStep(greenRangeStartAngle, -90f + targetPerfectRange, shiftIndicatorAnim));
         }
+        rpmNeedle.localEulerAngles = new Vector3(0f, 0f, -180f * playerScript.carController.engineRPM / playerScript.carController.maxEngineRPM);
+        txtSpeed.text = (CommonScript.i.kmh ? playerScript.carController.speed : playerScript.carController.speed / 1.609f).ToString("n0");
         int gear = GetNeedlePosition();
         if (gear == 2) {
             txtSpeed.color = Color.green;
@@ -980,10 +987,11 @@ public class Game : MonoBehaviour {
         }
         StartCoroutine(alphaRPMStatus.DelayedFade(1f, 0f, 0.6f, 0.3f));
         StartCoroutine(AnimateScale(alphaRPMStatus.transform, 1.2f, 0.9f));
+        playerScript.carController.GearShiftUp();
     }
 
     public void GearDown() {
-
+        playerScript.carController.GearShiftDown();
     }
 
     public void CheckStartRPM() {
