@@ -77,10 +77,6 @@ namespace UnityEngine {
 		}
 		public Component[] GetComponents () { return GetComponents<Component>(); }
 
-		public void SendMessage (string method, object value = null) {
-			foreach (Component c in components.ToArray()) if (c is MonoBehaviour b) Engine.Message(b, method, value);
-		}
-
 		// By name, or by a path from a root object; active scene objects only.
 		public static GameObject Find (string name) {
 			string first = name.Split('/')[0];
@@ -128,7 +124,7 @@ namespace UnityEngine {
 	}
 
 	public class MonoBehaviour : Behaviour {
-		internal bool awoken, onEnabled, started;
+		[NonSerialized] internal bool awoken, onEnabled, started;
 
 		public Coroutine StartCoroutine (IEnumerator routine) {
 			Coroutine c = new Coroutine { owner = this, routine = routine };
@@ -136,7 +132,6 @@ namespace UnityEngine {
 			c.Step();
 			return c;
 		}
-		public void StopAllCoroutines () { Engine.coroutines.ForEach(c => { if (c.owner == this) c.done = true; }); }
 	}
 
 	public class Transform : Component, IEnumerable {
@@ -162,7 +157,6 @@ namespace UnityEngine {
 			parentTransform = value;
 			value.children.Add(this);
 		}
-		public Transform root { get { return parent == null ? this : parent.root; } }
 		public IEnumerator GetEnumerator () { return children.FindAll(c => !c.destroyed).GetEnumerator(); }
 
 		public Vector3 lossyScale { get { return parent == null ? localScale : Vector3.Scale(parent.lossyScale, localScale); } }

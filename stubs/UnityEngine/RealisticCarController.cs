@@ -31,7 +31,6 @@ public class RCC_CarControllerV3 : MonoBehaviour {
 	void Awake () {
 		new GameObject("All Audio Sources").transform.parent = transform;
 		if (GameObject.Find("SkidmarksManager(Clone)") == null) new GameObject("SkidmarksManager(Clone)").AddComponent<RCC_Skidmarks>();
-		OnRCCPlayerSpawned?.Invoke(this);
 	}
 
 	public void KillOrStartEngine () { engineRunning = !engineRunning; }

@@ -111,7 +111,6 @@ namespace UnityEngine {
 		public static float Sqrt (float f) { return (float)Math.Sqrt(f); }
 		public static float Pow (float f, float p) { return (float)Math.Pow(f, p); }
 		public static float Min (float a, float b) { return Math.Min(a, b); }
-		public static float Max (float a, float b) { return Math.Max(a, b); }
 		public static float Clamp (float v, float min, float max) { return v < min ? min : v > max ? max : v; }
 		public static float Clamp01 (float v) { return Clamp(v, 0f, 1f); }
 		public static float Lerp (float a, float b, float t) { return a + (b - a) * Clamp01(t); }
@@ -129,6 +128,5 @@ namespace UnityEngine {
 		static System.Random random = new System.Random();
 		public static void InitState (int seed) { random = new System.Random(seed); }
 		public static int Range (int min, int max) { return max <= min ? min : random.Next(min, max); }
-		public static float Range (float min, float max) { return min + (float)random.NextDouble() * (max - min); }
 	}
 }
