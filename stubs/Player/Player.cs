@@ -79,7 +79,7 @@ public static class Player {
 				Console.WriteLine("no active object " + path);
 				return;
 			}
-			texts = go.GetComponent<Transform>().GetComponentsInChildren<tk2dTextMesh>();
+			texts = go.transform.GetComponentsInChildren<tk2dTextMesh>();
 			foreach (Component c in go.GetComponents())
 				foreach (FieldInfo f in c.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance))
 					Console.WriteLine(c.GetType().Name + "." + f.Name + " = " + Describe(f.GetValue(c)));
