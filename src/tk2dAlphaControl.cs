@@ -6,21 +6,25 @@ public class tk2dAlphaControl : MonoBehaviour {
 
 	List<tk2dBaseSprite> sprites = new List<tk2dBaseSprite>();
 	List<tk2dTextMesh> texts = new List<tk2dTextMesh>();
+	List<float> alphas = new List<float>();
 
 	public void initLists () {
 		sprites = new List<tk2dBaseSprite>(GetComponentsInChildren<tk2dBaseSprite>());
 		texts = new List<tk2dTextMesh>(GetComponentsInChildren<tk2dTextMesh>());
+		alphas = sprites.ConvertAll(sprite => sprite.color.a);
+		alphas.AddRange(texts.ConvertAll(text => text.color.a));
 	}
 
 	public void setAlpha (float alpha) {
+		int i = 0;
 		foreach(tk2dBaseSprite sprite in sprites){
 			Color color = sprite.color;
-			color.a = alpha;
+			color.a = alpha * alphas[i++];
 			sprite.color = color;
 		}
 		foreach(tk2dTextMesh text in texts){
 			Color color = text.color;
-			color.a = alpha;
+			color.a = alpha * alphas[i++];
 			text.color = color;
 		}
 	}

@@ -73,6 +73,8 @@ public class BootTests {
 		Assert.Equal(0.5f, map.Find("tier3").localScale.x);
 		Assert.False(map.Find("tier3/particles").gameObject.activeSelf);
 		Assert.Equal(1f, map.Find("tier2/glow").GetComponent<tk2dSprite>().color.a);
+		Assert.Equal(0.2f, map.Find("tier1/badge").GetComponent<tk2dSprite>().color.a);
+		Assert.Equal(0.6f, map.Find("tier3/glow").GetComponent<tk2dSprite>().color.a);
 		Assert.True(GameObject.Find("Garage(Clone)/tutorial").activeSelf);
 		Session.Do("click tier1 OnClicked", "click tier3 OnClicked");
 		Assert.Null(GameObject.Find("Garage(Clone)/raceInfo"));
