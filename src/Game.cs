@@ -168,7 +168,7 @@ public class Game : MonoBehaviour {
     }
 
     void OnApplicationPause(bool pause) {
-        if (!objPauseMenu.activeInHierarchy) {
+        if (pause && !objPauseMenu.activeInHierarchy) {
             PauseClicked();
         }
     }
@@ -229,8 +229,8 @@ public class Game : MonoBehaviour {
         playerScript.carController.automaticGear = false;
         playerCar.transform.parent = transform;
 
-        SetEnemyCarValues();
         SetPlayerCarValues();
+        SetEnemyCarValues();
 
         playerCar.transform.Translate(0f, 0f, playerScript.GetFrontOffset() - 18);
         enemyCar.transform.Translate(0f, 0f, enemyScript.GetFrontOffset() - 15);
@@ -811,6 +811,8 @@ public class Game : MonoBehaviour {
 
     public void NOSReleased() {
         nos = false;
+        SetForwardFriction(playerScript, CommonScript.i.GetStatValue(playerScript.carSetup, CommonScript.i.carData[CommonScript.i.carSelected], STAT.GRIP));
+        objNos.transform.Find("SpriteGlow").gameObject.SetActive(false);
     }
 
     public void PauseClicked() {

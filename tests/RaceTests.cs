@@ -45,7 +45,9 @@ public class RaceTests {
 		Assert.True(game.playerScript.freezPos && game.enemyScript.freezPos);
 
 		Session.Boot();
+		CommonScript.i.carData[0].upgrade[UPGRADE.WEIGHT][0] = UPGRADE_STATE.EQUIPPED;
 		game = Session.Race("easy");
+		Assert.Equal(1200f * 0.95f, game.enemyScript.rb.mass, 3);
 		Assert.Equal(300f * 0.8f, game.enemyScript.carController.engineTorque, 3);
 		Assert.Equal(2f, game.enemyScript.carController.RearLeftWheelCollider.wheelCollider.forwardFriction.stiffness);
 		Assert.InRange(System.Array.FindIndex(CommonScript.i.carIDs, id => ((GameObject)Resources.Load("Cars/car_" + id)).GetComponent<CarSetup>() == game.enemyScript.carSetup), 0, 2);
@@ -100,7 +102,10 @@ public class RaceTests {
 		Assert.True(GameObject.Find("Game(Clone)/tk2dCamera/Anchor (MiddleLeft)/BTN_NOS/SpriteGlow").activeSelf);
 		Assert.True(GameObject.Find(Session.Lower + "Dashboard/TC").activeSelf);
 		Assert.InRange(car.NoS, 70f, 90f);
-		Session.Do("wait 2");
+		Session.Do("click Game(Clone) NOSReleased");
+		Assert.Equal(1f, car.RearLeftWheelCollider.wheelCollider.forwardFriction.stiffness);
+		Assert.Null(GameObject.Find("Game(Clone)/tk2dCamera/Anchor (MiddleLeft)/BTN_NOS/SpriteGlow"));
+		Session.Do("key N", "wait 2");
 		Assert.True(car.NoS <= 0f);
 		Assert.Equal(1f, car.RearLeftWheelCollider.wheelCollider.forwardFriction.stiffness);
 		Assert.Equal(car.speed.ToString("n0"), Session.Text(Session.Lower + "Dashboard/SpeedLabel"));
@@ -164,6 +169,8 @@ public class RaceTests {
 	public void PauseStopsTimeAndSavesTheSoundSettings () {
 		Session.Boot();
 		Game game = Session.Race();
+		Engine.Message(game, "OnApplicationPause", false);
+		Assert.Null(GameObject.Find(Session.Lower + "PauseMenu"));
 		Session.Do("key Escape", "wait 0.1");
 		Assert.Equal(0f, Time.timeScale);
 		Assert.False(game.playerAudioSource.activeSelf);
