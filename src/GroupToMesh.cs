@@ -15,7 +15,7 @@ public class GroupToMesh : MonoBehaviour {
         getMeshComponentsInChildrens(transform);
         getMaterials();
 
-        MeshFilter[] filters = GetComponentsInChildren<MeshFilter>();
+        MeshFilter[] filters = meshFilter.ToArray();
         
         for (int i = 0; i < meshMaterial.Count; i++)
         {
@@ -58,7 +58,7 @@ public class GroupToMesh : MonoBehaviour {
         {
             MeshFilter filter = item.GetComponent<MeshFilter>();
             MeshRenderer renderer = item.GetComponent<MeshRenderer>();
-            if (filter && item.gameObject.activeInHierarchy)
+            if (filter && renderer && item.gameObject.activeInHierarchy)
             {
                 meshFilter.Add(filter);
                 meshRenderer.Add(renderer);

@@ -268,6 +268,16 @@ public class RaceTests {
 		Assert.Equal(new[] { "piece0", "piece2" }, System.Array.ConvertAll(grouped.combined, c => c.mesh.name));
 		Assert.Equal("asphalt", game.transform.Find("scenery/grouped_mesh_1").GetComponent<MeshRenderer>().material.name);
 		Assert.NotNull(game.transform.Find("scenery/grouped_mesh_2"));
+		// A grouping object with its own mesh, and a part with no renderer.
+		GameObject track = new GameObject("track"), bare = new GameObject("bare"), piece = new GameObject("piece");
+		track.transform.parent = new GameObject("group").transform;
+		track.AddComponent<MeshFilter>();
+		bare.transform.parent = piece.transform.parent = track.transform;
+		bare.AddComponent<MeshFilter>();
+		piece.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = "piece" };
+		piece.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = "asphalt" };
+		track.AddComponent<GroupToMesh>();
+		Assert.Equal(new[] { "piece" }, System.Array.ConvertAll(GameObject.Find("group/grouped_mesh_1").GetComponent<MeshFilter>().mesh.combined, c => c.mesh.name));
 		WheelCollider wheel = game.playerScript.carController.FrontLeftWheelCollider.wheelCollider;
 		Assert.Equal(30000f, wheel.suspensionSpring.spring, 0);
 		Assert.Equal(4800f, wheel.suspensionSpring.damper, 0);
