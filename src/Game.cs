@@ -198,10 +198,10 @@ public class Game : MonoBehaviour {
         enemyCar = Instantiate(defaultCar, enemySpawn.transform.position, enemySpawn.rotation) as GameObject;
 
         if (CommonScript.i.raceType == RaceType.TIER) {
-            int offset = CommonScript.i.careerProgress / 5;
-            int hm = CommonScript.i.careerProgress % 5;
-            Enemy enemy = CommonScript.i.careerConfig.careerSet[offset].enemy[hm];
-            int id = CommonScript.i.carIDs[(int)enemy.carType - 1];
+            int setIndex = CommonScript.i.careerProgress / 5;
+            int enemyIndex = CommonScript.i.careerProgress % 5;
+            Enemy enemy = CommonScript.i.careerConfig.careerSet[setIndex].enemy[enemyIndex];
+            int id = CommonScript.i.carIDs[enemy.carType - 1];
             enemyCar.GetComponent<MyCarController>().LoadCarModel(id, true);
         }
         else {
@@ -270,10 +270,9 @@ public class Game : MonoBehaviour {
         if (CommonScript.i.raceType == RaceType.TIER) {
             enemyScript.carController.engineInertia = enemyScript.carSetup.engineInertia;
 
-            int offset = CommonScript.i.careerProgress / 5;
-            int hm = CommonScript.i.careerProgress % 5;
-            Enemy enemy = CommonScript.i.careerConfig.careerSet[offset].enemy[hm];
-            int id = CommonScript.i.carIDs[(int)enemy.carType - 1];
+            int setIndex = CommonScript.i.careerProgress / 5;
+            int enemyIndex = CommonScript.i.careerProgress % 5;
+            Enemy enemy = CommonScript.i.careerConfig.careerSet[setIndex].enemy[enemyIndex];
             if (enemyScript.carSetup.tier > 3) {
                 enemyScript.carController.gearShiftingDelay = enemyScript.carSetup._shiftingDelay;
             }
