@@ -91,7 +91,7 @@ public class CommonScript : MonoBehaviour {
 
 		careerProgress = 0;
 
-		screenRatio = (float)Screen.width / (float)Screen.height / 1.777777777f;
+		screenRatio = (float)Screen.width / Screen.height / 1.777777777f;
 		Debug.Log(Screen.height + " screen ratio " + screenRatio);
 		Application.targetFrameRate = 60;
 		InitCarData();

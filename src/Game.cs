@@ -181,7 +181,7 @@ public class Game : MonoBehaviour {
             renderImage.color = Color.white;
             renderImage.texture = camTexture;
 
-            renderImage.rectTransform.sizeDelta = new Vector2(1280f, 1280f / ((float)Screen.width / (float)Screen.height));
+            renderImage.rectTransform.sizeDelta = new Vector2(1280f, 1280f / ((float)Screen.width / Screen.height));
         }
         else {
             renderImage.gameObject.SetActive(false);
@@ -195,7 +195,7 @@ public class Game : MonoBehaviour {
     void LoadCars() {
         // ENEMY CAR
         defaultCar = Resources.Load ("Cars/DefaultCar", typeof(GameObject)) as GameObject;
-        enemyCar = Instantiate(defaultCar, enemySpawn.transform.position, enemySpawn.rotation) as GameObject;
+        enemyCar = Instantiate(defaultCar, enemySpawn.transform.position, enemySpawn.rotation);
 
         if (CommonScript.i.raceType == RaceType.TIER) {
             int setIndex = CommonScript.i.careerProgress / 5;
@@ -222,7 +222,7 @@ public class Game : MonoBehaviour {
         enemyCar.transform.parent = transform;
 
         // PLAYER CAR
-        playerCar = Instantiate(defaultCar, playerSpawn.transform.position, playerSpawn.rotation) as GameObject;
+        playerCar = Instantiate(defaultCar, playerSpawn.transform.position, playerSpawn.rotation);
         playerCar.GetComponent<MyCarController>().LoadCarModel(CommonScript.i.carIDs[CommonScript.i.carSelected], true);
         playerCar.transform.position = new Vector3(playerCar.transform.position.x, playerCar.transform.position.y, start.position.z);
         playerScript = playerCar.GetComponent<MyCarController>();

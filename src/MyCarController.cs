@@ -254,22 +254,22 @@ public class MyCarController : MonoBehaviour {
 		Destroy (carController.RearLeftWheelTransform.gameObject.GetComponent<MeshRenderer>());
 		Destroy (carController.RearRightWheelTransform.gameObject.GetComponent<MeshRenderer>());
 
-		GameObject tmpWheel = Instantiate (wheel, Vector3.zero, Quaternion.identity) as GameObject;
+		GameObject tmpWheel = Instantiate (wheel, Vector3.zero, Quaternion.identity);
 		tmpWheel.transform.parent = carController.FrontLeftWheelTransform;
 		tmpWheel.transform.localPosition = Vector3.zero;
 		tmpWheel.transform.localEulerAngles = Vector3.zero;
 
-		tmpWheel = Instantiate (wheel, Vector3.zero, Quaternion.identity) as GameObject;
+		tmpWheel = Instantiate (wheel, Vector3.zero, Quaternion.identity);
 		tmpWheel.transform.parent = carController.FrontRightWheelTransform;
 		tmpWheel.transform.localPosition = Vector3.zero;
 		tmpWheel.transform.localEulerAngles = new Vector3 (0, 180, 0);
 
-		tmpWheel = Instantiate (wheel, Vector3.zero, Quaternion.identity) as GameObject;
+		tmpWheel = Instantiate (wheel, Vector3.zero, Quaternion.identity);
 		tmpWheel.transform.parent = carController.RearLeftWheelTransform;
 		tmpWheel.transform.localPosition = Vector3.zero;
 		tmpWheel.transform.localEulerAngles = Vector3.zero;
 
-		tmpWheel = Instantiate (wheel, Vector3.zero, Quaternion.identity) as GameObject;
+		tmpWheel = Instantiate (wheel, Vector3.zero, Quaternion.identity);
 		tmpWheel.transform.parent = carController.RearRightWheelTransform;
 		tmpWheel.transform.localPosition = Vector3.zero;
 		tmpWheel.transform.localEulerAngles = new Vector3 (0, 180, 0);
