@@ -648,7 +648,7 @@ public class Game : MonoBehaviour {
         enemyScript.FinishMove();
         CMBrain.m_DefaultBlend = new CinemachineBlendDefinition(CinemachineBlendDefinition.Style.Cut, 0f);
         CM_vcam_2.transform.position = new Vector3(CM_vcam_2.transform.position.x, CM_vcam_2.transform.position.y, playerCar.transform.position.z - 5f);
-        CM_vcam_1.m_Lens.FieldOfView = 43.8f;
+        CM_vcam_1.m_Lens.FieldOfView = originFOW;
         CM_vcam_1.transform.localPosition = CM_vcam_2.transform.localPosition;
         CM_vcam_1.transform.rotation = CM_vcam_2.transform.rotation;
         camera.transform.position = CM_vcam_2.transform.position;
