@@ -47,7 +47,6 @@ public class GroupToMesh : MonoBehaviour {
 
             newMesh.GetComponent<MeshFilter>().mesh.RecalculateNormals();
             newMesh.GetComponent<MeshFilter>().mesh.RecalculateBounds();
-            Mesh v = newMesh.GetComponent<MeshFilter>().mesh;
         }
         Destroy(gameObject);
         Destroy(this);
@@ -72,17 +71,17 @@ public class GroupToMesh : MonoBehaviour {
         List<int> cnt = new List<int>();
         for (int i = 0; i < meshRenderer.Count; i++)
         {
-            bool isUnique = false;
+            bool isListed = false;
             for (int j = 0; j < meshMaterial.Count; j++)
             {
                 if(meshMaterial[j].name == meshRenderer[i].material.name)
                 {
                     cnt[j]++;
-                    isUnique = true;
+                    isListed = true;
                 }
             }
 
-            if (isUnique == false)
+            if (isListed == false)
             {
                 meshMaterial.Add(meshRenderer[i].material);
                 meshLayer.Add(meshRenderer[i].gameObject.layer);
